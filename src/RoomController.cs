@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update are empty, so this component has no runtime effect.
+/// </summary>
+public class RoomController : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
