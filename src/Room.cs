@@ -73,8 +73,7 @@ public class Room : MonoBehaviour
 
     public GameObject SpawnMonsterRechargeBase()
     {
-        // The integer upper bound is exclusive, so the last slot in BaseSpawns is never chosen.
-        int toRemove = Random.Range(0, BaseSpawns.Count - 1);
+        int toRemove = Random.Range(0, BaseSpawns.Count);
         GameObject node =  BaseSpawns[toRemove];
         // Removing the chosen slot keeps two stations in the same room from sharing a position.
         BaseSpawns.RemoveAt(toRemove);

@@ -26,6 +26,7 @@ public class TitleScreenManager : MonoBehaviour
     {
         // Each button toggles its own panel and hides the other, so only one panel is ever shown.
         ControlsPanelVisible = !ControlsPanelVisible;
+        CreditsPanelVisible = false;
         CreditsPanel.SetActive(false);
         ControlsPanel.SetActive(ControlsPanelVisible);
     }
@@ -33,6 +34,7 @@ public class TitleScreenManager : MonoBehaviour
     public void Credits()
     {
         CreditsPanelVisible = !CreditsPanelVisible;
+        ControlsPanelVisible = false;
         ControlsPanel.SetActive(false);
         CreditsPanel.SetActive(CreditsPanelVisible);
     }
