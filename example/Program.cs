@@ -91,7 +91,7 @@ public static class Program
         float heading = (MathF.Atan2(player.forward.x, player.forward.z) * 180 / MathF.PI + 360) % 360;
         string room = game.ActiveRoom ? game.ActiveRoom.name : "none";
         string monster = game.Monster ? game.Monster.transform.position.ToString() : "none";
-        return FormattableString.Invariant($"Game t={Time.time:F2} pos={player.position} heading={heading:F0} rooms={game.Rooms.Count} room={room} lives={game.ProtagLives} chargers={game.MonsterRechargePointsLeft} charge={game.MonsterCharge} monster={monster} tutorial={game.Tutorial.activeSelf} warning={game.WarningText.activeSelf}");
+        return FormattableString.Invariant($"Game t={Time.time:F2} pos={player.position} heading={heading:F0} rooms={game.Rooms.Count} room={room} lives={game.ProtagLives} chargers={game.MonsterRechargePointsLeft} charge={game.MonsterCharge} monster={monster} tutorial={game.Tutorial.activeSelf} warning={game.WarningText.activeSelf} X={(bool)GameObject.Find("X")}");
     }
 
     private static void BuildMainMenu()
