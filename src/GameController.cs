@@ -137,7 +137,10 @@ public class GameController : MonoBehaviour
         Player.GetComponent<PlayerController>().AudioSource.pitch = 1;
         Player.GetComponent<PlayerController>().AudioSource.PlayOneShot(VictorySound);
         Instantiate(Confetti, ConfettiSpawn.transform);
-        StartCoroutine(Monster.GetComponent<BotController>().SlowMute());
+        if (Monster)
+        {
+            StartCoroutine(Monster.GetComponent<BotController>().SlowMute());
+        }
 
         yield return new WaitForSeconds(2.5f);
         SceneManager.LoadScene("Win");

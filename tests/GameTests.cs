@@ -9,7 +9,6 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts the example as a player would, then runs frames with held keys.
 public class GameTests
 {
     private static GameController StartGame(params string[] settings)
@@ -254,11 +253,12 @@ public class GameTests
     }
 
     [Fact]
-    public void BatteryBarsGoOutBelow66And33AndAtZero()
+    public void BatteryBarsGoOutBelow66And33AndAtZeroAndWinsWithoutTheMonster()
     {
         var game = StartGame("MonsterRampageSpeed=0");
         Program.Run("30");
         DestroyChargers(game);
+        GameObject.Destroy(game.Monster);
         foreach (var (charge, bar) in new[] { (66, 0), (33, 1), (1, 2) })
         {
             RunUntil(() => game.MonsterCharge == charge);
@@ -266,6 +266,7 @@ public class GameTests
             RunUntil(() => game.MonsterCharge == charge - 1);
             Assert.False(game.BatteryBars[bar].activeSelf);
         }
+        Assert.Equal("Win", Program.Run("200"));
     }
 
     [Fact]

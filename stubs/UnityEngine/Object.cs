@@ -139,7 +139,7 @@ public class GameObject : Object
 
     public T GetComponent<T>() where T : Component
     {
-        return components.OfType<T>().FirstOrDefault();
+        return destroyed ? throw new ObjectDisposedException(name) : components.OfType<T>().FirstOrDefault();
     }
 
     public T AddComponent<T>() where T : Component, new()
