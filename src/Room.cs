@@ -49,12 +49,11 @@ public class Room : MonoBehaviour
     public GameObject SpawnMonster(bool rampageRespawn = false)
     {
         HasMonster = true;
-        GameObject monster = Roomba;
         if (!rampageRespawn)
         {
             // The offset is written onto the Roomba prefab reference, and Instantiate copies that
             // position. The result is up to 4 units from the room centre on x and z.
-            monster.transform.position =
+            Roomba.transform.position =
                 new Vector3(
                     transform.position.x + Random.Range(-4f, 4f),
                     transform.position.y,
@@ -62,7 +61,7 @@ public class Room : MonoBehaviour
         }
         else
         {
-            monster.transform.position = 
+            Roomba.transform.position = 
                 new Vector3(
                     transform.position.x + Random.Range(-4, 4),
                     transform.position.y,
